@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Simulation : MonoBehaviour {
+	
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
