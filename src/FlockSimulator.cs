@@ -818,3 +818,26 @@ public class Boid
 		maxForce = 0.05f;
 	}
 }
+
+public class CellIndex
+{
+	public int x;
+	public int y;
+	public int z;
+
+	public CellIndex(int x, int y, int z) {
+		this.x = x;
+		this.y = y;
+		this.z = z;
+	}
+
+	//squared distance between the nearest points of two cells
+	public static float GetMinDistanceSquared(CellIndex a, CellIndex b, float cellSize)
+	{
+		float x = Mathf.Max (Mathf.Abs (a.x - b.x) - 1, 0) * cellSize;
+		float y = Mathf.Max (Mathf.Abs (a.y - b.y) - 1, 0) * cellSize;
+		float z = Mathf.Max (Mathf.Abs (a.z - b.z) - 1, 0) * cellSize;
+
+		return x * x + y * y + z * z;
+	}
+}

@@ -102,7 +102,31 @@ public class FluidSimulator : MonoBehaviour {
 	}
 
 	public Vector3 GetVelocityLerped(Vector3 position) {
-		return Vector3.zero;
+		position /= cellSize;
+
+		//between the centres of the cells around it; beyond the outer centres, the edge cell's value
+		float x = Mathf.Clamp(position.x - 0.5f, 0, size - 1);
+		float y = Mathf.Clamp(position.y - 0.5f, 0, size - 1);
+		float z = Mathf.Clamp(position.z - 0.5f, 0, size - 1);
+
+		int px = Mathf.Min((int)x, size - 2);
+		int py = Mathf.Min((int)y, size - 2);
+		int pz = Mathf.Min((int)z, size - 2);
+
+		x -= px;
+		y -= py;
+		z -= pz;
+
+		Vector3 v00 = Vector3.Lerp(GetCellVelocity(px, py, pz), GetCellVelocity(px + 1, py, pz), x);
+		Vector3 v10 = Vector3.Lerp(GetCellVelocity(px, py + 1, pz), GetCellVelocity(px + 1, py + 1, pz), x);
+		Vector3 v01 = Vector3.Lerp(GetCellVelocity(px, py, pz + 1), GetCellVelocity(px + 1, py, pz + 1), x);
+		Vector3 v11 = Vector3.Lerp(GetCellVelocity(px, py + 1, pz + 1), GetCellVelocity(px + 1, py + 1, pz + 1), x);
+
+		return Vector3.Lerp(Vector3.Lerp(v00, v10, y), Vector3.Lerp(v01, v11, y), z);
+	}
+
+	Vector3 GetCellVelocity(int px, int py, int pz) {
+		return new Vector3(gvx(px, py, pz), gvy(px, py, pz), gvz(px, py, pz));
 	}
 
 	public Vector3 GetVelocity(Vector3 position) {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BoidView : MonoBehaviour {
+
+	public Boid boid;
+}
