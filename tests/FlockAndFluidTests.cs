@@ -63,7 +63,7 @@ public class FlockAndFluidTests {
 		FluidSimulator fluid = Simulation(false).GetComponent<FluidSimulator>();
 
 		fluid.AddVelocity(new Vector3(-10, 45, 85), new Vector3(50, 0, 0));
-		fluid.AddVelocity(new Vector3(85, 45, 170), new Vector3(0, 0, -50));
+		fluid.AddVelocity(new Vector3(185, 45, 85), new Vector3(-50, 0, 0));
 		fluid.Update();
 
 		foreach (int i in Enumerable.Range(0, 16 * 16 * 16))
