@@ -53,7 +53,7 @@ public class FlockAndFluidTests {
 		fluid.Update();
 		Vector3 pushed = fluid.GetVelocity(point);
 
-		Assert.True(pushed.z > 0 && Vector3.Dot(pushed.normalized, Vector3.forward) > 0.9f, pushed.ToString());
+		Assert.True(pushed.z > 0 && Vector3.Dot(pushed.normalized, Vector3.forward) > 0.9f);
 		for (int i = 0; i < 300; i++) fluid.Update();
 		Assert.True(fluid.GetVelocity(point).magnitude < pushed.magnitude);
 	}

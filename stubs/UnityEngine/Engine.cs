@@ -98,8 +98,10 @@ namespace UnityEngine {
 
 		// The host presses (down) or releases a key; GetKeyDown sees the press in the next frame only.
 		public static void SetKey (KeyCode key, bool down) {
-			if (down) keysDown.Add(key);
-			if (down) keys.Add(key); else keys.Remove(key);
+			if (down) {
+				keys.Add(key);
+				keysDown.Add(key);
+			} else keys.Remove(key);
 		}
 
 		// The host presses (down) or releases a mouse button; GetMouseButtonDown and Up see it in the next frame only.

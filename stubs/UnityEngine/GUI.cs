@@ -44,9 +44,9 @@ namespace UnityEngine {
 	}
 
 	public class GUIContent {
-		public string text, tooltip;
+		public string text;
 
-		public GUIContent (string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
+		public GUIContent (string text, string tooltip) { this.text = text; }
 	}
 
 	public class GUISkin {

@@ -71,12 +71,9 @@ namespace UnityEngine {
 			float angle = (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1, 1));
 			return RotateTowards(a, b, angle * t, Math.Abs(b.magnitude - a.magnitude) * t);
 		}
-
-		public override string ToString () => $"({x:0.00}, {y:0.00}, {z:0.00})";
 	}
 
 	public struct Vector4 {
-		public float x, y, z, w;
 	}
 
 	public struct Quaternion {
@@ -152,7 +149,6 @@ namespace UnityEngine {
 	}
 
 	public struct Color32 {
-		public byte r, g, b, a;
 	}
 
 	public struct Rect {
@@ -173,7 +169,6 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Vector3 point;
-		public float distance;
 	}
 
 	public struct Bounds {

@@ -161,7 +161,7 @@ namespace UnityEngine {
 				if ((layerMask >> o.layer & 1) != 0 && o.activeInHierarchy)
 					foreach (Component c in o.components)
 						if (c is Collider collider) nearest = Math.Min(nearest, collider.Cast(ray));
-			hitInfo = new RaycastHit { point = ray.GetPoint(nearest), distance = nearest };
+			hitInfo = new RaycastHit { point = ray.GetPoint(nearest) };
 			return nearest < Mathf.Infinity && nearest <= maxDistance;
 		}
 	}
