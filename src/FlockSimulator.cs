@@ -39,7 +39,7 @@ public class FlockSimulator : MonoBehaviour {
 	public int maxCellDensity;
 	public int maxSoFar;
 
-	int layerIndex = 1;
+	int layerMask = 1;
 
 	void Awake()
 	{
@@ -50,7 +50,7 @@ public class FlockSimulator : MonoBehaviour {
 	{
 		desiredSeperationSquared = desiredSeparation * desiredSeparation;
 		neighborDistanceSquared = neighborDistance * neighborDistance;
-		layerIndex = 1 << LayerMask.NameToLayer("Ground");
+		layerMask = 1 << LayerMask.NameToLayer("Ground");
 
 		fluidSimulator = GetComponent<FluidSimulator>();
 
@@ -155,7 +155,7 @@ public class FlockSimulator : MonoBehaviour {
 				Ray ray = new Ray (origin, Vector3.down);
 				RaycastHit hitInfo;
 
-				if (Physics.Raycast (ray, out hitInfo, Mathf.Infinity, layerIndex)) {
+				if (Physics.Raycast (ray, out hitInfo, Mathf.Infinity, layerMask)) {
 					heightMap [i, j] = hitInfo.point.y;
 				}
 			}

@@ -16,14 +16,14 @@ public class FluidManipulator : MonoBehaviour {
 	public bool isKinectActive;
 	bool flag;
 
-	int layerIndex = 1;
+	int layerMask = 1;
 
 	// Use this for initialization
 	void Start () {
 		cameraTransform = Camera.main.transform;
 		myTransform = transform;
 
-		layerIndex <<= LayerMask.NameToLayer ("FluidManipulation");
+		layerMask <<= LayerMask.NameToLayer ("FluidManipulation");
 
 		size = GameObject.Find ("Simulation").GetComponent<FlockSimulator> ().size;
 
@@ -60,7 +60,7 @@ public class FluidManipulator : MonoBehaviour {
 
 			RaycastHit hitInfo;
 
-			if (Physics.Raycast (Camera.main.ScreenPointToRay(Input.mousePosition), out hitInfo, Mathf.Infinity, layerIndex)) {
+			if (Physics.Raycast (Camera.main.ScreenPointToRay(Input.mousePosition), out hitInfo, Mathf.Infinity, layerMask)) {
 
 				velocityGenerator = Instantiate (velocityGeneratorPrefab, hitInfo.point, Quaternion.identity) as GameObject;
 				Screen.showCursor = false;
@@ -78,7 +78,7 @@ public class FluidManipulator : MonoBehaviour {
 
 			RaycastHit hitInfo;
 
-			if (Physics.Raycast (Camera.main.ScreenPointToRay(Input.mousePosition), out hitInfo, Mathf.Infinity, layerIndex)) {
+			if (Physics.Raycast (Camera.main.ScreenPointToRay(Input.mousePosition), out hitInfo, Mathf.Infinity, layerMask)) {
 
 				velocityGenerator.transform.position = hitInfo.point;
 				velocityGenerator.transform.position = Vector3.Max (velocityGenerator.transform.position, Vector3.zero);
