@@ -43,7 +43,7 @@ public class FluidManipulator : MonoBehaviour {
 
 	void HandleKinect()
 	{
-		velocityGeneratorForKinect.transform.position = kinectHand.transform.position;
+		velocityGeneratorForKinect.position = kinectHand.position;
 	}
 
 	// Update is called once per frame
