@@ -66,9 +66,9 @@ public class FlockSimulator : MonoBehaviour {
 		if (useMultiThreading) {
 
 			for (int i = 0; i < threadCount; ++i) {
-				int temp = i;
+				int threadIndex = i;
 				threads [i] = new Thread (() => {
-					InitNeighbors_worker (temp);
+					InitNeighbors_worker (threadIndex);
 				});
 				threads [i].Start ();
 			}
@@ -107,8 +107,8 @@ public class FlockSimulator : MonoBehaviour {
 		if (useMultiThreading) {
 
 			for (int i = 0; i < threadCount; ++i) {
-				int temp = i;
-				threads[i] = new Thread(() => {UpdateFlocking_worker(temp);});
+				int threadIndex = i;
+				threads[i] = new Thread(() => {UpdateFlocking_worker(threadIndex);});
 				threads [i].Start ();
 			}
 
@@ -117,8 +117,8 @@ public class FlockSimulator : MonoBehaviour {
 			}
 
 			for (int i = 0; i < threadCount; ++i) {
-				int temp = i;
-				threads[i] = new Thread(() => {UpdateFlocking2_worker(temp);});
+				int threadIndex = i;
+				threads[i] = new Thread(() => {ApplyFlocking_worker(threadIndex);});
 				threads[i].Start ();
 			}
 
@@ -129,7 +129,7 @@ public class FlockSimulator : MonoBehaviour {
 		} else {
 
 			UpdateFlocking ();
-			UpdateFlocking2 ();
+			ApplyFlocking ();
 
 		}
 
@@ -207,7 +207,7 @@ public class FlockSimulator : MonoBehaviour {
 		}
 	}
 
-	void UpdateFlocking2_worker(int threadIndex)
+	void ApplyFlocking_worker(int threadIndex)
 	{
 		for (int i = threadIndex; i < boids.Count; i += threadCount) {
 			
@@ -366,7 +366,7 @@ public class FlockSimulator : MonoBehaviour {
 		}
 	}
 
-	void UpdateFlocking2()
+	void ApplyFlocking()
 	{
 		for (int i = 0; i < boids.Count; ++i) {
 
