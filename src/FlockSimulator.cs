@@ -211,15 +211,15 @@ public class FlockSimulator : MonoBehaviour {
 	{
 		for (int i = threadIndex; i < boids.Count; i += threadCount) {
 			
-			Vector3 velocity = fluidSimulator.GetVelocity (boids [i].position);
+			Vector3 fluidVelocity = fluidSimulator.GetVelocity (boids [i].position);
 
 			boids [i].velocity += boids [i].acceleration;
 			boids [i].velocity = Vector3.ClampMagnitude (boids [i].velocity, boids [i].maxSpeed);
 
-			float distance = 0.25f;
+			float fluidVelocityShare = 0.25f;
 
-			boids [i].position += boids [i].velocity + velocity * (1.0f - distance);
-			boids [i].velocity += velocity * distance;
+			boids [i].position += boids [i].velocity + fluidVelocity * (1.0f - fluidVelocityShare);
+			boids [i].velocity += fluidVelocity * fluidVelocityShare;
 
 			boids [i].position = Vector3.Min (boids [i].position, bounds.size * 0.999f);
 			boids [i].position = Vector3.Max (boids [i].position, Vector3.zero);
@@ -253,16 +253,16 @@ public class FlockSimulator : MonoBehaviour {
 				if (boid == neighborBoid)
 					continue;
 				
-				var position = boid.position - neighborBoid.position;
-				float boidDistance = position.sqrMagnitude;
+				var difference = boid.position - neighborBoid.position;
+				float boidDistanceSquared = difference.sqrMagnitude;
 
-				if (boidDistance < desiredSeperationSquared) {
-					position /=  boidDistance;
-					seperation += position;
+				if (boidDistanceSquared < desiredSeperationSquared) {
+					difference /=  boidDistanceSquared;
+					seperation += difference;
 					seperationCounter++;
 				}
 
-				if (boid.type == neighborBoid.type && boidDistance < neighborDistanceSquared) {
+				if (boid.type == neighborBoid.type && boidDistanceSquared < neighborDistanceSquared) {
 					alignment += neighborBoid.velocity;
 					cohesion += neighborBoid.position;
 					alignmentCounter++;
@@ -321,12 +321,12 @@ public class FlockSimulator : MonoBehaviour {
 				if (boid == neighborBoid)
 					continue;
 
-				var position = boid.position - neighborBoid.position;
-				float boidDistance = position.sqrMagnitude;
+				var difference = boid.position - neighborBoid.position;
+				float boidDistanceSquared = difference.sqrMagnitude;
 
-				if (boidDistance < desiredSeperationSquared) {
-					position /= boidDistance;
-					seperation += position;
+				if (boidDistanceSquared < desiredSeperationSquared) {
+					difference /= boidDistanceSquared;
+					seperation += difference;
 					seperationCounter++;
 				}
 					
@@ -396,11 +396,11 @@ public class FlockSimulator : MonoBehaviour {
 		float distanceThreshold = 20.0f;
 		float epsilon = 0.01f;
 		
-		Vector3 tempBoidPosition = boid.position;
-		tempBoidPosition /= cellSize;
+		Vector3 cellPosition = boid.position;
+		cellPosition /= cellSize;
 
-		int xPosition = (int)tempBoidPosition.x;
-		int zPosition = (int)tempBoidPosition.z;
+		int xPosition = (int)cellPosition.x;
+		int zPosition = (int)cellPosition.z;
 
 		float terrainMax = heightMap [xPosition, zPosition];
 
@@ -431,15 +431,15 @@ public class FlockSimulator : MonoBehaviour {
 			count = neighbors.Count;
 			for (int j = 0; j < count; j++) {
 				
-				var tempboid = boid.cell.neighbors [i].boids [j];
+				var neighborBoid = boid.cell.neighbors [i].boids [j];
 
-				if (boid.type != tempboid.type)
+				if (boid.type != neighborBoid.type)
 					continue;
 
-				float boidDistance = Vector3.Distance (boid.position, tempboid.position);
+				float boidDistance = Vector3.Distance (boid.position, neighborBoid.position);
 
 				if (boidDistance > 0.0f && boidDistance < neighborDistance) {
-					alignmentPosition += tempboid.velocity;
+					alignmentPosition += neighborBoid.velocity;
 					alignmentCounter++;
 				}
 			}
@@ -469,15 +469,15 @@ public class FlockSimulator : MonoBehaviour {
 		for (int i = 0; i < neighborsCount; i++) {
 			count = boid.cell.neighbors [i].boids.Count;
 			for (int j = 0; j < count; j++) {
-				var tempboid = boid.cell.neighbors [i].boids [j];
+				var neighborBoid = boid.cell.neighbors [i].boids [j];
 
-				if (boid.type != tempboid.type)
+				if (boid.type != neighborBoid.type)
 					continue;
 
-				float boidDistance = Vector3.Distance (boid.position, tempboid.position);
+				float boidDistance = Vector3.Distance (boid.position, neighborBoid.position);
 			
 				if (boidDistance > 0.0f && boidDistance < neighborDistance) {
-					cohesionPosition += tempboid.position;
+					cohesionPosition += neighborBoid.position;
 					cohesionCounter++;
 				}
 			}
@@ -501,13 +501,13 @@ public class FlockSimulator : MonoBehaviour {
 		for (int i = 0; i < neighborsCount; i++) {
 			count = boid.cell.neighbors [i].boids.Count;
 			for (int j = 0; j < count; j++) {
-				var tempboid = boid.cell.neighbors [i].boids [j];
+				var neighborBoid = boid.cell.neighbors [i].boids [j];
 
-				float boidDistance = Vector3.Distance (boid.position, tempboid.position);
+				float boidDistance = Vector3.Distance (boid.position, neighborBoid.position);
 
 				if (boidDistance > 0.0f && boidDistance < desiredSeparation) {
 				
-					Vector3 difference = boid.position - tempboid.position;
+					Vector3 difference = boid.position - neighborBoid.position;
 
 					difference.Normalize ();
 					difference /= boidDistance;
@@ -630,26 +630,26 @@ public class FlockSimulator : MonoBehaviour {
 
 		cells = new Cell[(int)(numCells.x + 1), (int)(numCells.y + 1), (int)(numCells.z + 1)];
 
-		Vector3 tempCenter = Vector3.one * cellSize * 0.5f;
+		Vector3 center = Vector3.one * cellSize * 0.5f;
 
 		for (int x = 0; x < cells.GetLength (0); x++) {
 
-			tempCenter.y = cellSize * 0.5f;
+			center.y = cellSize * 0.5f;
 
 			for (int y = 0; y < cells.GetLength (1); y++) {
 
-				tempCenter.z = cellSize * 0.5f;
+				center.z = cellSize * 0.5f;
 
 				for (int z = 0; z < cells.GetLength(2); z++) {
-					cells[x, y, z] = new Cell(tempCenter, extents);
+					cells[x, y, z] = new Cell(center, extents);
 					
-					tempCenter.z += cellSize;
+					center.z += cellSize;
 				}
 
-				tempCenter.y += cellSize;
+				center.y += cellSize;
 			}
 
-			tempCenter.x += cellSize;
+			center.x += cellSize;
 		}
 	}
 
@@ -661,7 +661,7 @@ public class FlockSimulator : MonoBehaviour {
 		float searchRangeRadiusSquared = searchRange * searchRange;
 
 		CellIndex cellIndex = new CellIndex (0, 0, 0);
-		CellIndex tempCellIndex = new CellIndex (0, 0, 0);
+		CellIndex neighborCellIndex = new CellIndex (0, 0, 0);
 
 		for (int x = threadIndex; x < cells.GetLength (0); x += threadCount) {
 
@@ -685,23 +685,23 @@ public class FlockSimulator : MonoBehaviour {
 					int cellMaxZ = Mathf.Min (z + cellSearchRange + 1, cells.GetLength (2));
 
 					for (int i = cellMinX; i < cellMaxX; i++) {
-						tempCellIndex.x = i;
+						neighborCellIndex.x = i;
 
 						for (int j = cellMinY; j < cellMaxY; j++) {
 
-							tempCellIndex.y = j;
+							neighborCellIndex.y = j;
 
 							for (int k = cellMinZ; k < cellMaxZ; k++) {
 
-								tempCellIndex.z = k;
+								neighborCellIndex.z = k;
 
-								if (CellIndex.GetMinDistanceSquared (cellIndex, tempCellIndex, cellSize) <= searchRangeRadiusSquared) {
+								if (CellIndex.GetMinDistanceSquared (cellIndex, neighborCellIndex, cellSize) <= searchRangeRadiusSquared) {
 
 									cells [x, y, z].neighbors.Add (cells [i, j, k]);
 
-									int xDifference = Mathf.Abs (cellIndex.x - tempCellIndex.x);
-									int yDifference = Mathf.Abs (cellIndex.y - tempCellIndex.y);
-									int zDifference = Mathf.Abs (cellIndex.z - tempCellIndex.z);
+									int xDifference = Mathf.Abs (cellIndex.x - neighborCellIndex.x);
+									int yDifference = Mathf.Abs (cellIndex.y - neighborCellIndex.y);
+									int zDifference = Mathf.Abs (cellIndex.z - neighborCellIndex.z);
 
 									float weight = 1.0f / (Mathf.Sqrt (xDifference * xDifference + yDifference * yDifference + zDifference * zDifference) + 0.5f);
 									cells [x, y, z].weights.Add (weight);
@@ -725,7 +725,7 @@ public class FlockSimulator : MonoBehaviour {
 		float searchRangeRadiusSquared = searchRange * searchRange;
 
 		CellIndex cellIndex = new CellIndex (0, 0, 0);
-		CellIndex tempCellIndex = new CellIndex (0, 0, 0);
+		CellIndex neighborCellIndex = new CellIndex (0, 0, 0);
 
 		for (int x = 0; x < cells.GetLength (0); x++) {
 
@@ -749,17 +749,17 @@ public class FlockSimulator : MonoBehaviour {
 					int cellMaxZ = Mathf.Min (z + cellSearchRange + 1, cells.GetLength (2));
 
 					for (int i = cellMinX; i < cellMaxX; i++) {
-						tempCellIndex.x = i;
+						neighborCellIndex.x = i;
 
 						for (int j = cellMinY; j < cellMaxY; j++) {
 
-							tempCellIndex.y = j;
+							neighborCellIndex.y = j;
 
 							for (int k = cellMinZ; k < cellMaxZ; k++) {
 
-								tempCellIndex.z = k;
+								neighborCellIndex.z = k;
 
-								if (CellIndex.GetMinDistanceSquared (cellIndex, tempCellIndex, cellSize) <= searchRangeRadiusSquared) {
+								if (CellIndex.GetMinDistanceSquared (cellIndex, neighborCellIndex, cellSize) <= searchRangeRadiusSquared) {
 									cells [x, y, z].neighbors.Add (cells [i, j, k]);
 								}
 							}
