@@ -7,10 +7,10 @@ public class Plant : MonoBehaviour {
 	Vector3 lookAtTarget;
 	float height;
 
-	Transform t;
+	Transform myTransform;
 	float noiseAngle;
 	float angle;
-	Transform tar;
+	Transform targetTransform;
 	Vector3 initialPos;
 	PlantTarget plantTarget;
 
@@ -22,13 +22,13 @@ public class Plant : MonoBehaviour {
 		
 		cameraTransform = Camera.main.transform;
 
-		t = transform;
+		myTransform = transform;
 
 		noiseAngle = Mathf.PerlinNoise(transform.position.x / 100f, transform.position.x / 100f) * 180;
 		
 		InitPlantTarget();
 
-		initialPos = tar.position;
+		initialPos = targetTransform.position;
 	}
 
 	void InitPlantTarget() {
@@ -44,8 +44,8 @@ public class Plant : MonoBehaviour {
 			}
 		}
 
-		tar = targets[index].transform;
-		plantTarget = tar.GetComponent<PlantTarget>();
+		targetTransform = targets[index].transform;
+		plantTarget = targetTransform.GetComponent<PlantTarget>();
 	}
 
 	// Update is called once per frame
@@ -53,7 +53,7 @@ public class Plant : MonoBehaviour {
 		lookAtTarget = cameraTransform.position;
 		lookAtTarget.y = cameraTransform.position.y * 0.75f;
 		
-		t.LookAt(lookAtTarget);
+		myTransform.LookAt(lookAtTarget);
 
 		noiseAngle += 0.05f;
 
