@@ -12,7 +12,7 @@ public class PlantTarget : MonoBehaviour {
 
 	public float angle;
 
-	Transform camera;
+	Transform cameraTransform;
 
 	void Start () {
 		fluidSimulator = GameObject.Find ("Simulation").GetComponent<FluidSimulator>();
@@ -20,7 +20,7 @@ public class PlantTarget : MonoBehaviour {
 		initialPos = transform.position;
 		pos = transform.position;
 
-		camera = Camera.main.transform;
+		cameraTransform = Camera.main.transform;
 	}
 
 	void Update () {
@@ -48,6 +48,6 @@ public class PlantTarget : MonoBehaviour {
 
 		//angle
 
-		angle = Mathf.Atan(Vector3.Dot((transform.position - initialPos) / 100, camera.right)) * Mathf.Rad2Deg;
+		angle = Mathf.Atan(Vector3.Dot((transform.position - initialPos) / 100, cameraTransform.right)) * Mathf.Rad2Deg;
 	}
 }
