@@ -132,9 +132,7 @@ public class UserInterface : MonoBehaviour {
 			
 			GUI.Label(new Rect(5, 55, 180, 20), "Flock Size:\t\t" + flockSimulator.boidCount);
 			
-			int boidCount = flockSimulator.boidCount;
-			
-			boidCount = (int)GUI.HorizontalSlider(new Rect(5, 75, 180, 20), (float)flockSimulator.boidCount, 0.0f, 5000f);
+			int boidCount = (int)GUI.HorizontalSlider(new Rect(5, 75, 180, 20), flockSimulator.boidCount, 0.0f, 5000f);
 			
 			if(Input.GetKey(KeyCode.LeftControl) && boidCount != flockSimulator.boidCount) {
 				flockSimulator.boidCount = (boidCount / 100) * 100;
