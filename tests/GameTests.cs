@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Each job, through the scene that the program builds and the commands that it reads.
+// What the program does, through the scene that it builds and the commands that it reads.
 public class GameTests {
 
 	FlockSimulator flockSimulator;
